@@ -129,5 +129,4 @@ public sealed class StatsCcDataSource(string? matchesDirectory = null) : MatchDa
         node is null ? FieldValue<T>.Unavailable()
         : postMatch ? FieldValue<T>.PostMatch(node.Deserialize<T>(JsonOptions)!)
         : FieldValue<T>.FromLocalAppCache(node.Deserialize<T>(JsonOptions)!);
-
 }
